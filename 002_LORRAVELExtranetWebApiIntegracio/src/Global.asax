@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="LORRAVEL.Extranet.WebApi.IntegracionMisiones.WebApiApplication" Language="C#" %>
