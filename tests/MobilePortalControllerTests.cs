@@ -24,9 +24,9 @@ namespace LORRAVEL.Extranet.WebApi.IntegracionMisiones.Tests
         }
 
         /// <summary>
-        /// Starts a mobile portal on 127.0.0.1 that records one request and answers it with the given text.
+        /// Starts a mobile portal on 127.0.0.1 that records one request and answers it with the given status and text.
         /// </summary>
-        string StartPortal(string answer)
+        string StartPortal(string answer, int status = 200)
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -41,6 +41,7 @@ namespace LORRAVEL.Extranet.WebApi.IntegracionMisiones.Tests
                 authorization = t.Result.Request.Headers["authorization"];
                 body = new StreamReader(t.Result.Request.InputStream).ReadToEnd();
                 var bytes = Encoding.UTF8.GetBytes(answer);
+                t.Result.Response.StatusCode = status;
                 t.Result.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 t.Result.Response.Close();
                 listener.Stop();
@@ -100,9 +101,16 @@ namespace LORRAVEL.Extranet.WebApi.IntegracionMisiones.Tests
             Assert.Equal("La URL no se encontro en el Header", await response.Content.ReadAsStringAsync());
 
             response = await Post(StartPortal("no es json"), null);
-            Assert.NotEqual(HttpStatusCode.Created, response.StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
             var error = Assert.Throws<JsonReaderException>(() => JObject.Parse("no es json"));
             Assert.Equal(error.Message, await response.Content.ReadAsStringAsync());
+
+            foreach (var ssoToken in new[] { null, "Bearer sso-123" })
+            {
+                response = await Post(StartPortal("{\"error\":\"caido\"}", 400), ssoToken);
+                Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+                Assert.Equal("caido", (string)JObject.Parse(await response.Content.ReadAsStringAsync())["error"]);
+            }
         }
     }
 }

@@ -37,7 +37,7 @@ namespace LORRAVEL.Extranet.IntegracionMisiones.Rules
                  UseDefaultCredentials = false,
                 };
 
-                var client = new HttpClient(httpClientHandler);
+                using var client = new HttpClient(httpClientHandler);
                 if (string.IsNullOrEmpty(sToken))
                 {
                     var jsonParameters = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(parametersJson.ToString());
@@ -52,7 +52,7 @@ namespace LORRAVEL.Extranet.IntegracionMisiones.Rules
                     {
                         var jsonString = await responseMessage.Content.ReadAsStringAsync();
                         vJson = JObject.Parse(jsonString);
-                        responseMessage = apiRequest.CreateResponse(HttpStatusCode.Created, vJson);
+                        responseMessage = apiRequest.CreateResponse(responseMessage.IsSuccessStatusCode ? HttpStatusCode.Created : responseMessage.StatusCode, vJson);
                     }
                 }
                 else {
@@ -64,14 +64,14 @@ namespace LORRAVEL.Extranet.IntegracionMisiones.Rules
                     {
                         var jsonString = await responseMessage.Content.ReadAsStringAsync();
                         vJson = JObject.Parse(jsonString);
-                        responseMessage = apiRequest.CreateResponse(HttpStatusCode.Created, vJson);
+                        responseMessage = apiRequest.CreateResponse(responseMessage.IsSuccessStatusCode ? HttpStatusCode.Created : responseMessage.StatusCode, vJson);
                     }
                 }
                 return responseMessage;
             }
             catch (Exception ex)
             {
-                return new HttpResponseMessage { Content = new StringContent(ex.Message) };
+                return new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = new StringContent(ex.Message) };
             }
         }
     }

@@ -29,7 +29,7 @@ namespace LORRAVEL.Extranet.WebApi.IntegracionMisiones
                 }
                 else
 				{
-					return new HttpResponseMessage() { Content = new StringContent("La URL no se encontro en el Header") };
+					return new HttpResponseMessage(System.Net.HttpStatusCode.BadRequest) { Content = new StringContent("La URL no se encontro en el Header") };
 				}
 
 				if (Request.Headers.Contains("authorization"))
